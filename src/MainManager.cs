@@ -22,7 +22,7 @@ public class MainManager : MonoBehaviour
 		UM_InAppPurchaseManager.Client.OnServiceConnected += OnBillingConnectFinishedAction;
 		UM_InAppPurchaseManager.Client.Connect();
 		
-		if (!UM_InAppPurchaseManager.Client.IsProductPurchased("noads") && !UM_InAppPurchaseManager.Client.IsProductPurchased("getfullver")) {
+		if (!UM_InAppPurchaseManager.Client.IsProductPurchased("no_ads") && !UM_InAppPurchaseManager.Client.IsProductPurchased("get_fullver")) {
 			AdMediationManager.Instance.adtimer = 0;
 		}
 	}

@@ -31,7 +31,7 @@ public class SceneLoading : MonoBehaviour
 			SocialGameService.writingToCloud = false;
 		}
 		System.GC.Collect(0,System.GCCollectionMode.Forced);
-		AsyncOperation async = Application.LoadLevelAsync (MainManager.newLevel);
+		AsyncOperation async = Application.LoadLevelAsync (MainManager.nextStage);
 		async.allowSceneActivation = false;
 		// Progress halts at 0.9 while activation is held.
 		while(async.progress < 0.9f)

@@ -31,6 +31,11 @@ public class SocialGameService : MonoBehaviour
 	/// </summary>
 	public static bool writingToCloud = false;
 
+	/// <summary>
+	/// Set once the sign-in attempt has its answer, connected or not
+	/// </summary>
+	public static bool bLoginComplete;
+
 	public static void LogIn()
 	{
 		// Each call adds another subscription of each handler.
@@ -65,12 +70,14 @@ public class SocialGameService : MonoBehaviour
 	{
 		Debug.Log("Player Connected");
 		notConnected = false;
+		bLoginComplete = true;
 	}
 	
 	static void OnPlayerDisconnected()
 	{
 		Debug.Log("Player Disconnected");
 		notConnected = true;
+		bLoginComplete = true;
 	}
 
 	/// <summary>
@@ -279,11 +286,11 @@ public class SocialGameService : MonoBehaviour
 		
 		if(ES2.Exists("savedata.txt?tag=ep0complete"))
 		{
-			MainManager.newLevel = "main2";
+			MainManager.nextStage = "main2";
 		}
 		else
 		{
-			MainManager.newLevel = "main";
+			MainManager.nextStage = "main";
 		}
 		Application.LoadLevelAdditive("loading");
 	}
