@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 
 public class ES2
@@ -38,8 +39,7 @@ public class ES2
 	{
 		Dictionary<string, string> tags = Read(path);
 		tags[Tag(path)] = Convert.ToString(value, CultureInfo.InvariantCulture);
-		Directory.CreateDirectory(Application.persistentDataPath);
-		File.WriteAllLines(FilePath(path), tags.Select(tag => tag.Key + "=" + tag.Value));
+		SaveRaw(Encoding.UTF8.GetBytes(string.Concat(tags.Select(tag => tag.Key + "=" + tag.Value + "\n"))), path);
 	}
 
 	public static T Load<T>(string path)
