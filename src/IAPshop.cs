@@ -166,6 +166,8 @@ public class IAPshop : MonoBehaviour
 		}
 		
 		AdSucceed_timer = 1;
+		delay = 1;
+		scale = 1;
 		AdSucceedTimerLabel.gameObject.SetActive (true);
 		AdSucceedTime = 3;
 		while (AdSucceedTime > 0) {
@@ -280,7 +282,9 @@ public class IAPshop : MonoBehaviour
 			if (TitleManager.TitleSceneCalled) {
 				InitializeButtons();
 			} else {
+				LoadingTr.gameObject.SetActive (false);
 				Exit ();
+				return;
 			}
 		} else {
 			Debug.Log("Product " + res.product.id + " purchase Failed");

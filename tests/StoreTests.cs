@@ -57,7 +57,7 @@ public class StoreTests : Scenes
 		Assert.Contains(approved ? "Product get_fullver purchase Success" : "Product get_fullver purchase Failed", Log);
 		Assert.Equal(approved && fromTitle, Purchased("Full"));
 		Assert.Equal(approved && !fromTitle, Find("Spinner") != null);
-		Assert.True(Find("Buttons").activeSelf && Find("Exit").activeSelf);
+		Assert.Equal(!approved || fromTitle, Find("Buttons").activeSelf && Find("Exit").activeSelf);
 		Assert.False(Find("Loading").activeSelf);
 	}
 
