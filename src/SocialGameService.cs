@@ -11,8 +11,8 @@ public class SocialGameService : MonoBehaviour
 	public static AchievementIDs achievementID;
 
 	/// <summary>
-	/// Bytes of the last snapshot loaded; null until one loads, then written to savedata.txt by
-	/// OnLoadComplete.
+	/// Bytes of the snapshot that the current cloud load brought; null until it arrives, then
+	/// written to savedata.txt by OnLoadComplete.
 	/// </summary>
 	static byte[] fileStats;
 
@@ -198,7 +198,7 @@ public class SocialGameService : MonoBehaviour
 	
 	
 	/// <summary>
-	/// Keeps the bytes for OnLoadComplete; a failed load leaves the previous bytes in place.
+	/// Keeps the bytes for OnLoadComplete; a failed load leaves none, so the local save is kept.
 	/// </summary>
 	static void ActionGameSaveLoaded(GP_SpanshotLoadResult result){
 		Debug.Log("ActionGameSaveLoaded: " + result.Message);
@@ -246,8 +246,9 @@ public class SocialGameService : MonoBehaviour
 		if(result.IsSucceeded) {
 			
 			// Any non-empty list leads to loading REDDEN; OnLoadComplete runs when the dialog
-			// closes, not when the snapshot arrives.
+			// closes, and restores only if this load's snapshot has arrived by then.
 			if(GooglePlaySavedGamesManager.Instance.AvailableGameSaves.Count > 0) {
+				fileStats = null;
 				GooglePlaySavedGamesManager.Instance.LoadSpanshotByName("REDDEN");
 				AndroidMessage msg = AndroidMessage.Create("Complete", "Game will be restarted");
 				msg.ActionComplete += OnLoadComplete;
@@ -277,10 +278,15 @@ public class SocialGameService : MonoBehaviour
 	/// <summary>
 	/// Replaces the local save with fileStats, then picks main2 when the restored data has the
 	/// ep0complete tag. The loading scene follows with writingToCloud still set, so SceneLoading
-	/// waits before switching.
+	/// waits before switching. Without a loaded snapshot the local save is kept.
 	/// </summary>
 	static void OnLoadComplete(AndroidDialogResult result)
 	{
+		if(fileStats == null)
+		{
+			OnMessageClose(result);
+			return;
+		}
 		ES2.Delete ("savedata.txt");
 		ES2.SaveRaw (fileStats, "savedata.txt");
 		

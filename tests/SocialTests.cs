@@ -91,6 +91,19 @@ public class SocialTests : Scenes
 		if (saved == null) Assert.Contains("Dialog \"Failed\": Can't find Available Game Saves", Log);
 	}
 
+	[Fact]
+	public void ALoadFromTheCloudThatGetsNoSnapshotKeepsTheSave()
+	{
+		Begin("intro2", "OptionSFX=0.5");
+		GooglePlaySavedGamesManager.Instance.CreateNewSnapshot("OTHER", "", null, new byte[0], 0);
+		SocialGameService.LoadFromCloud();
+		PlayerLoop.Play(1.5f);
+		Assert.Contains("Dialog \"Failed\": Available Game Saves Load failed", Log);
+		Assert.Equal("intro2", Application.loadedLevelName);
+		Assert.Equal("OptionSFX=0.5", File.ReadAllText(SavePath));
+		Assert.False(SocialGameService.writingToCloud);
+	}
+
 	[Theory]
 	[InlineData(false, "second")]
 	[InlineData(true, "first")]
