@@ -14,7 +14,7 @@ public class MainManager : MonoBehaviour
 	/// </summary>
 	void Awake () {
 		ImmersiveMode.Instance.EnableImmersiveMode();
-		Screen.sleepTimeout = (int)UnityEngine.SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		DontDestroyOnLoad (this.gameObject);
 		
 		// Subscribed before Connect so the result callback cannot be missed. The handler

@@ -35,7 +35,7 @@ public class MainSceneLoader : MonoBehaviour
 		}
 		
 		// The wait ends as soon as either the service reports connected or the login flag is set.
-		while (SA.Common.Pattern.Singleton<UM_GameServiceManager>.Instance.ConnectionSate != UM_ConnectionState.CONNECTED && !SocialGameService.bLoginComplete) {
+		while (UM_GameServiceManager.Instance.ConnectionSate != UM_ConnectionState.CONNECTED && !SocialGameService.bLoginComplete) {
 			yield return null;
 		}
 		
