@@ -14,7 +14,7 @@ public class SocialGameService : MonoBehaviour
 	/// Bytes of the snapshot that the current cloud load brought; null until it arrives, then
 	/// written to savedata.txt by OnLoadComplete.
 	/// </summary>
-	static byte[] fileStats;
+	static byte[] loadedSnapshotBytes;
 
 	/// <summary>
 	/// If valid copy of app installed
@@ -211,10 +211,10 @@ public class SocialGameService : MonoBehaviour
 			Debug.Log("Snapshot.stringData: " + result.Snapshot.StringData);
 			Debug.Log("Snapshot.bytes.Length: " + result.Snapshot.Bytes.Length);
 
-			fileStats = result.Snapshot.Bytes;
+			loadedSnapshotBytes = result.Snapshot.Bytes;
 		} else {
 
-			AndroidMessage msg = AndroidMessage.Create("Failed", "Available Game Saves Load failed");
+			AndroidMessage.Create("Failed", "Available Game Saves Load failed");
 		}
 	}
 
@@ -248,7 +248,7 @@ public class SocialGameService : MonoBehaviour
 			// Any non-empty list leads to loading REDDEN; OnLoadComplete runs when the dialog
 			// closes, and restores only if this load's snapshot has arrived by then.
 			if(GooglePlaySavedGamesManager.Instance.AvailableGameSaves.Count > 0) {
-				fileStats = null;
+				loadedSnapshotBytes = null;
 				GooglePlaySavedGamesManager.Instance.LoadSpanshotByName("REDDEN");
 				AndroidMessage msg = AndroidMessage.Create("Complete", "Game will be restarted");
 				msg.ActionComplete += OnLoadComplete;
@@ -276,19 +276,19 @@ public class SocialGameService : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Replaces the local save with fileStats, then picks main2 when the restored data has the
-	/// ep0complete tag. The loading scene follows with writingToCloud still set, so SceneLoading
+	/// Replaces the local save with loadedSnapshotBytes, then picks main2 when the restored data
+	/// has the ep0complete tag. The loading scene follows with writingToCloud still set, so SceneLoading
 	/// waits before switching. Without a loaded snapshot the local save is kept.
 	/// </summary>
 	static void OnLoadComplete(AndroidDialogResult result)
 	{
-		if(fileStats == null)
+		if(loadedSnapshotBytes == null)
 		{
 			OnMessageClose(result);
 			return;
 		}
 		ES2.Delete ("savedata.txt");
-		ES2.SaveRaw (fileStats, "savedata.txt");
+		ES2.SaveRaw (loadedSnapshotBytes, "savedata.txt");
 		
 		if(ES2.Exists("savedata.txt?tag=ep0complete"))
 		{
