@@ -25,7 +25,7 @@ public class IAPshop : MonoBehaviour
 	
 	float AdSucceed_timer = 0f;
 	int AdSucceedTime;
-	float delay;
+	float alpha;
 	float scale;
 	
 	void Awake () {
@@ -166,7 +166,7 @@ public class IAPshop : MonoBehaviour
 		}
 		
 		AdSucceed_timer = 1;
-		delay = 1;
+		alpha = 1;
 		scale = 1;
 		AdSucceedTimerLabel.gameObject.SetActive (true);
 		AdSucceedTime = 3;
@@ -178,7 +178,7 @@ public class IAPshop : MonoBehaviour
 				// that second alpha falls by 1 and scale by 0.2, e.g. scale 1 → about 0.8 just
 				// before the next tick.
 				AdSucceed_timer = 1;
-				delay = 1;
+				alpha = 1;
 				scale = 1;
 				AdSucceedTime--;
 				
@@ -187,8 +187,8 @@ public class IAPshop : MonoBehaviour
 			
 			AdSucceedTimerLabelTr.localScale = Vector3.one * scale;
 			
-			AdSucceedTimerLabel.alpha = delay;
-			delay -= 1 * Time.unscaledDeltaTime;
+			AdSucceedTimerLabel.alpha = alpha;
+			alpha -= 1 * Time.unscaledDeltaTime;
 			scale -= 0.2f * Time.unscaledDeltaTime;
 			
 			// A success during the countdown is consumed here and ends it early. The exit button
